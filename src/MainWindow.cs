@@ -37,8 +37,9 @@ namespace qrcode
                 return null;
             var rm = new ResourceManager(GetType().Namespace + ".Properties.Resources", Assembly.GetExecutingAssembly());
             // The resource entry holds the raw assembly bytes; if no entry matches, GetObject
-            // gives null and Assembly.Load throws instead of letting resolution fail quietly.
-            return Assembly.Load((byte[])rm.GetObject(name));
+            // gives null and null is returned, so resolution fails quietly.
+            var bytes = (byte[])rm.GetObject(name);
+            return bytes == null ? null : Assembly.Load(bytes);
         }
 
         public MainWindow()
@@ -76,7 +77,16 @@ namespace qrcode
             }
             imageQR.Source = null;
             imageQR_Bar.Source = null;
-            GetBarcodeBitmap(txt, 512, 180);
+            try
+            {
+                GetBarcodeBitmap(txt, 512, 180);
+            }
+            catch (ArgumentException)
+            {
+                // The writer takes only ASCII, at most 80 characters once lower case and symbols
+                // are spelled out; any other input clears like CJK text.
+                Button_Click_Clean(null, null);
+            }
 
         }
         public  void GetBarcodeBitmap(string barcodeContent, int barcodeWidth, int barcodeHeight)
@@ -111,7 +121,15 @@ namespace qrcode
             //清空信息
             imageQR.Source = null;
             imageQR_Bar.Source = null;
-            GeneratorQR(msg);
+            try
+            {
+                GeneratorQR(msg);
+            }
+            catch (WriterException)
+            {
+                // Text longer than a QR code holds at error correction H clears like blank text.
+                Button_Click_Clean(null, null);
+            }
         }
  
         /// <summary>
